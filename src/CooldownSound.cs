@@ -59,6 +59,7 @@ public class CooldownSound : MonoBehaviour
 
     private void Update()
     {
+        if (weapon == null) return; // Start found no weapon and logged it
         DetectFiring();
     }
 
