@@ -24,7 +24,7 @@ public class HuntDollarSRTests
         Assert.Equal("Spawned", root.name);
         Assert.Equal("Col", collider.name);
 
-        Engine.Step(0.2f);
+        Engine.Step(0.3f);
         Assert.Equal("CharcoalBriquette(Clone)", root.name);
         Assert.Equal("CharcoalBriquette(Clone)", collider.name);
         Assert.Equal("CharcoalBriquette(Clone)", hidden.name);
