@@ -67,8 +67,7 @@ public class CryErosionDriver : MonoBehaviour
             if (r == null) continue;
             // Reads the existing block first so other per-renderer properties survive.
             r.GetPropertyBlock(_block);
-            // The value is inverted: Burn 0 writes 1 and Burn 1 writes 0.
-            _block.SetFloat(ErosionValueId, 1f - b);
+            _block.SetFloat(ErosionValueId, b);
             r.SetPropertyBlock(_block);
             if (HideWhenGone) r.enabled = !hide;
         }

@@ -39,7 +39,7 @@ public class CryErosionDriverTests
     }
 
     [Fact]
-    public void WritesInvertedBurnToOwnListInEditModeKeepingOtherValues()
+    public void WritesBurnToOwnListInEditModeKeepingOtherValues()
     {
         driver.Renderers = new[] { null, first };
         Set(first, Tint, 0.4f);
@@ -48,13 +48,13 @@ public class CryErosionDriverTests
         try
         {
             go.SendMessage("OnValidate");
-            Assert.Equal((0.75f, 0.4f, 0f), (Get(first, Erosion), Get(first, Tint), Get(second, Erosion)));
+            Assert.Equal((0.25f, 0.4f, 0f), (Get(first, Erosion), Get(first, Tint), Get(second, Erosion)));
             Set(first, Erosion, 0.5f);
             Engine.Step(0.1f);
             Assert.Equal(0.5f, Get(first, Erosion));
             driver.Burn = 1f;
             Engine.Step(0.1f);
-            Assert.Equal(0f, Get(first, Erosion));
+            Assert.Equal(1f, Get(first, Erosion));
             Assert.False(first.enabled);
         }
         finally { Application.isPlaying = true; }
@@ -68,14 +68,14 @@ public class CryErosionDriverTests
         driver.BurnOver(1f);
         Engine.Step(0.5f);
         Assert.Equal(0.75f, driver.Burn, 3);
-        Assert.Equal(0.25f, Get(second, Erosion), 3);
+        Assert.Equal(0.75f, Get(second, Erosion), 3);
         Engine.Step(0.6f);
         Assert.Equal(1f, driver.Burn);
         Assert.False(first.enabled || second.enabled);
 
         driver.Restore();
         Assert.Equal(0f, driver.Burn);
-        Assert.Equal((1f, 1f), (Get(first, Erosion), Get(second, Erosion)));
+        Assert.Equal((0f, 0f), (Get(first, Erosion), Get(second, Erosion)));
         Assert.True(first.enabled && second.enabled);
     }
 
