@@ -61,9 +61,9 @@ public class GunStockLace : MonoBehaviour
 		HandleCollisionLimits();
 		ClampToMaxAngle();
 
-		// The swing is applied as a rotation from rest-down to the current direction on top of the
-		// start orientation, so the lace keeps its original twist.
-		transform.rotation = Quaternion.FromToRotation(-Vector3.up, pendulumDirection) * baseRotation;
+		// The swing is applied as a rotation from the rest direction to the current direction on top
+		// of the start orientation, so the lace keeps its original twist.
+		transform.rotation = Quaternion.FromToRotation(restDirection, pendulumDirection) * baseRotation;
 	}
 
 	private void HandleCollisionLimits()

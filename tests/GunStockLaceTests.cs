@@ -43,6 +43,19 @@ public class GunStockLaceTests
     }
 
     [Fact]
+    public void TiltedStartStaysAtItsTiltOnTheFirstStep()
+    {
+        Quaternion tilt = Quaternion.Euler(new Vector3(30f, 0f, 0f));
+        GameObject tilted = new GameObject("TiltedLace");
+        tilted.transform.rotation = tilt;
+        tilted.AddComponent<GunStockLace>();
+        Engine.Step(0.02f);
+        Engine.Step(0.02f);
+        Assert.InRange(Vector3.Angle(tilt * Down, tilted.transform.rotation * Down), 0f, 2f);
+        tilted.SetActive(false);
+    }
+
+    [Fact]
     public void SurfaceInMaskStopsTheSwingAndTheAngleNeverPassesTheMaximum()
     {
         lace.maxDeviationAngle = 60f;
