@@ -284,5 +284,14 @@ public class MaynardRifleTests
         MaynardRifle other = Rifle();
         other.ConfigureFromFlagDic(new Dictionary<string, string> { { "HammerState", "cocked" } });
         Assert.Equal("Uncocked", other.GetFlagDic()["HammerState"]);
+
+        // A live primer beside an empty main chamber comes back on the nipple.
+        MaynardRifle primed = Rifle();
+        primed.NippleChamber.Autochamber(FireArmRoundClass.Tracer);
+        List<FireArmRoundClass> rounds = primed.GetChamberRoundList();
+        if (rounds != null) other.SetLoadedChambers(rounds);
+        other.ConfigureFromFlagDic(primed.GetFlagDic());
+        Assert.False(other.Chamber.IsFull);
+        Assert.Equal(FireArmRoundClass.Tracer, other.NippleChamber.GetRound().RoundClass);
     }
 }

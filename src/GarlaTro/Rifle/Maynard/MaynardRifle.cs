@@ -478,8 +478,9 @@ public class MaynardRifle : FVRFireArm {
 		List<FireArmRoundClass> roundClassList = new List<FireArmRoundClass>();
 		if ((Object)this.Chamber != (Object)null && this.Chamber.IsFull && !this.Chamber.IsSpent)
 			roundClassList.Add(this.Chamber.GetRound().RoundClass);
-		// A live primer on the nipple is saved alongside the main cartridge.
-		if ((Object)this.NippleChamber != (Object)null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
+		// A live primer on the nipple is saved alongside the main cartridge; without one it is saved
+		// in the flags instead (see GetFlagDic), so that it does not restore into the main chamber.
+		if (roundClassList.Count > 0 && (Object)this.NippleChamber != (Object)null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
 			roundClassList.Add(this.NippleChamber.GetRound().RoundClass);
 		// An empty list is returned as null.
 		return roundClassList.Count <= 0 ? (List<FireArmRoundClass>)null : roundClassList;
@@ -487,8 +488,7 @@ public class MaynardRifle : FVRFireArm {
 
 	/// <summary>
 	/// The order must match GetChamberRoundList: index 0 is the main cartridge, index 1 the primer.
-	/// A live primer with an empty main chamber is saved at index 0 and so restores into the main
-	/// chamber.
+	/// A live primer with no live cartridge comes back through ConfigureFromFlagDic.
 	/// </summary>
 	public override void SetLoadedChambers(List<FireArmRoundClass> rounds) {
 		if (rounds.Count > 0)
@@ -502,12 +502,17 @@ public class MaynardRifle : FVRFireArm {
 		// Any value other than "Cocked", or a missing key, leaves the hammer as it was.
 		if (f.TryGetValue("HammerState", out str) && str == "Cocked")
 			this.ConfigureHammerState();
+		if (f.TryGetValue("Primer", out str))
+			this.NippleChamber.Autochamber((FireArmRoundClass)System.Enum.Parse(typeof(FireArmRoundClass), str));
 		base.ConfigureFromFlagDic(f);
 	}
 
 	public override Dictionary<string, string> GetFlagDic() {
 		Dictionary<string, string> flagDic = base.GetFlagDic();
 		flagDic.Add("HammerState", this.m_hammerState != MaynardRifle.HammerState.Cocked ? "Uncocked" : "Cocked");
+		// A live primer that GetChamberRoundList left out, as no live cartridge is beside it.
+		if (this.GetChamberRoundList() == null && (Object)this.NippleChamber != (Object)null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
+			flagDic.Add("Primer", this.NippleChamber.GetRound().RoundClass.ToString());
 		return flagDic;
 	}
 
