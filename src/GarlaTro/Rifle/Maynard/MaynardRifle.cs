@@ -112,25 +112,25 @@ public class MaynardRifle : FVRFireArm {
 		NippleChamber.IsManuallyChamberable = true;
 		NippleChamber.IsManuallyExtractable = true;
 		// Only the main chamber gets its Firearm set here.
-		Chamber.Firearm = (FVRFireArm)this;
+		Chamber.Firearm = this;
 		m_hammerState = MaynardRifle.HammerState.Uncocked;
-		if ((Object)Hammer != (Object)null)
+		if (Hammer != null)
 			Hammer.localEulerAngles = new Vector3(HammerRots.x, 0.0f, 0.0f);
 		// The lever starts fully closed (y of the range), matching m_isLeverClosed = true.
 		m_curLeverRot = LeverAngleRange.y;
 		m_tarLeverRot = LeverAngleRange.y;
-		if ((Object)Lever != (Object)null)
+		if (Lever != null)
 			Lever.localEulerAngles = new Vector3(m_curLeverRot, 0.0f, 0.0f);
-		if ((Object)Barrel != (Object)null)
+		if (Barrel != null)
 			Barrel.localEulerAngles = Vector3.zero;
-		if ((Object)LeverLink != (Object)null)
+		if (LeverLink != null)
 			LeverLink.localEulerAngles = new Vector3(LeverLinkAngleRange.y, 0.0f, 0.0f);
 	}
 
 	public override void EndInteraction(FVRViveHand hand) {
 		base.EndInteraction(hand);
 		m_triggerVal = 0.0f;
-		if ((Object)Trigger != (Object)null)
+		if (Trigger != null)
 			Trigger.localEulerAngles = new Vector3(TriggerRots.x, 0.0f, 0.0f);
 	}
 
@@ -138,7 +138,7 @@ public class MaynardRifle : FVRFireArm {
 		base.UpdateInteraction(hand);
 		this.UpdateLever();
 		this.m_triggerVal = hand.Input.TriggerFloat;
-		if ((Object)this.Trigger != (Object)null)
+		if (this.Trigger != null)
 			this.Trigger.localEulerAngles = new Vector3(Mathf.Lerp(this.TriggerRots.x, this.TriggerRots.y, this.m_triggerVal), 0.0f, 0.0f);
 		// The hammer only drops with the lever closed, the hammer cocked, and the trigger released
 		// at least once since the grab, so the grip press that picks the gun up cannot fire it.
@@ -158,22 +158,22 @@ public class MaynardRifle : FVRFireArm {
 		// second. Max with 0.001 keeps a zero duration from dividing by zero.
 		float target = Mathf.Abs(LeverAngleRange.x - LeverAngleRange.y) / Mathf.Max(LeverSwingDuration, 0.001f);
 		this.m_curLeverRot = Mathf.MoveTowards(this.m_curLeverRot, this.m_tarLeverRot, target * Time.deltaTime);
-		if ((Object)this.Lever != (Object)null)
+		if (this.Lever != null)
 			this.Lever.localEulerAngles = new Vector3(this.m_curLeverRot, 0.0f, 0.0f);
 
 		// Barrel cant + underlug link track lever position using the same interpolation arg.
 		float t = Mathf.InverseLerp(LeverAngleRange.y, LeverAngleRange.x, this.m_curLeverRot);
-		if ((Object)Barrel != (Object)null)
+		if (Barrel != null)
 			Barrel.localEulerAngles = new Vector3(Mathf.Lerp(0.0f, BarrelCantAngle, t), 0.0f, 0.0f);
-		if ((Object)LeverLink != (Object)null)
+		if (LeverLink != null)
 			LeverLink.localEulerAngles = new Vector3(Mathf.Lerp(LeverLinkAngleRange.y, LeverLinkAngleRange.x, t), 0.0f, 0.0f);
 
-		if ((Object)this.NippleChamber != (Object)null)
+		if (this.NippleChamber != null)
 			this.NippleChamber.IsAccessible = this.m_hammerState == MaynardRifle.HammerState.Cocked;
 		// Event 52: the NIPPLE chamber goes from empty to loaded.
 		// Event 53: the MAIN chamber goes from loaded to empty.
 		// Both only play on the state change, not every fixed frame.
-		bool nippleFull = (Object)this.NippleChamber != (Object)null && this.NippleChamber.IsFull;
+		bool nippleFull = this.NippleChamber != null && this.NippleChamber.IsFull;
 		// Edge detection: the previous state is updated every step, so each sound plays once per
 		// transition.
 		bool playNipplePrimed = nippleFull && !m_nippleWasFull;
@@ -181,7 +181,7 @@ public class MaynardRifle : FVRFireArm {
 		if (playNipplePrimed)
 			this.PlayAudioEvent((FirearmAudioEventType)52, 1f);
 
-		bool chamberFull = (Object)this.Chamber != (Object)null && this.Chamber.IsFull;
+		bool chamberFull = this.Chamber != null && this.Chamber.IsFull;
 		bool playChamberLoaded = !chamberFull && m_chamberWasFull;
 		m_chamberWasFull = chamberFull;
 		if (playChamberLoaded)
@@ -205,7 +205,7 @@ public class MaynardRifle : FVRFireArm {
 		FVRViveHand currentHandHoldingGun = null;
 		foreach (FVRViveHand h in GM.CurrentMovementManager.Hands)
 		{
-			if (h.CurrentInteractable == (FVRInteractiveObject)this)
+			if (h.CurrentInteractable == this)
 			{
 				currentHandHoldingGun = h;
 				break;
@@ -217,12 +217,12 @@ public class MaynardRifle : FVRFireArm {
 		if (currentHandHoldingGun == null) return;
 
 		// Get the opposite hand
-		FVRViveHand otherHand = ((Object)currentHandHoldingGun == (Object)GM.CurrentMovementManager.Hands[0]) 
+		FVRViveHand otherHand = (currentHandHoldingGun == GM.CurrentMovementManager.Hands[0]) 
 			? GM.CurrentMovementManager.Hands[1] 
 			: GM.CurrentMovementManager.Hands[0];
 
 		// Check if the other hand is hovering a quickbelt slot with a round
-		if ((Object)otherHand.CurrentHoveredQuickbeltSlot != (Object)null && 
+		if (otherHand.CurrentHoveredQuickbeltSlot != null && 
 			otherHand.CurrentHoveredQuickbeltSlot.HeldObject is FVRFireArmRound round)
 		{
 			// If not already filtering to this round type, filter now
@@ -278,26 +278,26 @@ public class MaynardRifle : FVRFireArm {
 	}
 
 	private void UpdateLever() {
-		if (!this.IsAltHeld && (Object)this.ForeGrip != (Object)null && (Object)this.ForeGrip.m_hand != (Object)null) {
+		if (!this.IsAltHeld && this.ForeGrip != null && this.ForeGrip.m_hand != null) {
 			// Racking is driven by how the distance between the two palms changes. Pulling the
 			// hands together gives positive displacement, which opens the lever.
 			this.m_curDistanceBetweenGrips = Vector3.Distance(this.m_hand.PalmTransform.position, this.ForeGrip.m_hand.PalmTransform.position);
 			// A negative stored distance marks the first frame of a two-hand grip; seeding it
 			// gives zero displacement so the lever does not jump.
-			if ((double)this.m_lastDistanceBetweenGrips < 0.0)
+			if (this.m_lastDistanceBetweenGrips < 0.0f)
 				this.m_lastDistanceBetweenGrips = this.m_curDistanceBetweenGrips;
 			Vector3 vector3 = this.m_hand.Input.VelLinearWorld - this.ForeGrip.m_hand.Input.VelLinearWorld;
 			// Each frame's displacement is limited to twice the distance the relative hand speed
 			// could cover, which filters out tracking jumps.
 			float max = vector3.magnitude * Time.deltaTime * 2f;
 			float displacement = Mathf.Clamp(this.m_lastDistanceBetweenGrips - this.m_curDistanceBetweenGrips, -max, max);
-			if ((Object)this.Chamber != (Object)null && this.Chamber.IsFull && !this.Chamber.IsSpent) {
+			if (this.Chamber != null && this.Chamber.IsFull && !this.Chamber.IsSpent) {
 				// With a live round chambered, opening the lever (displacement > 0)
 				// requires holding the touchpad / BY button.
 				bool holdingStoppy = !this.m_hand.IsInStreamlinedMode ? this.m_hand.Input.TouchpadPressed : this.m_hand.Input.BYButtonPressed;
 				// Only opening is blocked with a live round chambered; closing still works without
 				// the button.
-				if ((double)displacement > 0.0 && !holdingStoppy)
+				if (displacement > 0.0f && !holdingStoppy)
 					displacement = 0.0f;
 			}
 			this.m_rackingDisplacement += displacement;
@@ -317,7 +317,7 @@ public class MaynardRifle : FVRFireArm {
 		bool wasLeverClosed = this.m_isLeverClosed;
 		// Closed is judged from the animated rotation, not the target, so the chamber stays shut
 		// until the lever has actually moved away from closed.
-		this.m_isLeverClosed = (double)Mathf.Abs(this.m_curLeverRot - this.LeverAngleRange.y) < (double)this.LeverPositionTolerance;
+		this.m_isLeverClosed = Mathf.Abs(this.m_curLeverRot - this.LeverAngleRange.y) < this.LeverPositionTolerance;
 		// Close plays when the lever reaches the closed position; open plays as soon as it leaves it.
 		if (this.m_isLeverClosed != wasLeverClosed)
 			this.PlayAudioEvent(this.m_isLeverClosed ? FirearmAudioEventType.BreachClose : FirearmAudioEventType.BreachOpen, 1f);
@@ -335,7 +335,7 @@ public class MaynardRifle : FVRFireArm {
 			if (hand.Input.BYButtonDown)
 				this.HandleUpwardAction();
 		} else if (hand.Input.TouchpadDown) {
-			if ((double)hand.Input.TouchpadAxes.y > 0.0)
+			if (hand.Input.TouchpadAxes.y > 0.0f)
 				this.HandleUpwardAction();
 			else
 				this.HandleDownwardAction();
@@ -366,30 +366,30 @@ public class MaynardRifle : FVRFireArm {
 
 	// Support hand gives the hammer a quick swipe backward to cock it.
 	private void HandleHammerSwipeCock(FVRViveHand hand) {
-		if (!UseHammerSwipeToCock || (Object)Hammer == (Object)null)
+		if (!UseHammerSwipeToCock || Hammer == null)
 			return;
 		if (m_hammerState == MaynardRifle.HammerState.Cocked)
 			return; // already cocked, nothing to do
-		if (!this.IsHeld || (Object)hand.OtherHand == (Object)null)
+		if (!this.IsHeld || hand.OtherHand == null)
 			return;
 		// Swiping is skipped while the support hand is holding the gun, so steadying it cannot
 		// cock the hammer.
-		if ((Object)this.AltGrip != (Object)null || this.IsTwoHandStabilized())
+		if (this.AltGrip != null || this.IsTwoHandStabilized())
 			return;
 		FVRViveHand supportHand = hand.OtherHand;
 		Vector3 velocity = supportHand.Input.VelLinearWorld;
 		float distance = Vector3.Distance(supportHand.PalmTransform.position, Hammer.position);
-		if ((double)distance > (double)HammerSwipeDistance || !(velocity.magnitude > HammerSwipeVelocity))
+		if (distance > HammerSwipeDistance || !(velocity.magnitude > HammerSwipeVelocity))
 			return;
 		// The swipe must move backward along the gun within HammerSwipeAngle of -forward.
-		if ((double)Vector3.Angle(velocity, -this.transform.forward) < (double)HammerSwipeAngle) {
+		if (Vector3.Angle(velocity, -this.transform.forward) < HammerSwipeAngle) {
 			this.CockHammer();
 		}
 	}
 
 	// Support hand knocks a spent cap off the nipple chamber.
 	private void HandlePrimerFlickEject(FVRViveHand hand) {
-		if (!UsePrimerFlickEject || (Object)NippleChamber == (Object)null)
+		if (!UsePrimerFlickEject || NippleChamber == null)
 			return;
 		// Only a spent cap can be flicked off; a live primer stays on the nipple.
 		if (!NippleChamber.IsFull || !NippleChamber.IsSpent)
@@ -399,9 +399,9 @@ public class MaynardRifle : FVRFireArm {
 		// m_hammerCockedAtTime starts at -999, so the cooldown never blocks before the first cock.
 		if (Time.time - m_hammerCockedAtTime < PrimerFlickCooldownAfterCock)
 			return; // still recovering from a hammer swipe-cock, don't count that motion as a flick
-		if (!this.IsHeld || (Object)hand.OtherHand == (Object)null)
+		if (!this.IsHeld || hand.OtherHand == null)
 			return;
-		if ((Object)this.AltGrip != (Object)null || this.IsTwoHandStabilized())
+		if (this.AltGrip != null || this.IsTwoHandStabilized())
 			return;
 		this.TryFlickWithHand(hand.OtherHand);
 	}
@@ -409,7 +409,7 @@ public class MaynardRifle : FVRFireArm {
 	private void TryFlickWithHand(FVRViveHand h) {
 		Vector3 velocity = h.Input.VelLinearWorld;
 		float distance = Vector3.Distance(h.PalmTransform.position, this.NippleChamber.transform.position);
-		if ((double)distance > (double)this.PrimerFlickDistance || !((double)velocity.magnitude > (double)this.PrimerFlickVelocity))
+		if (distance > this.PrimerFlickDistance || !(velocity.magnitude > this.PrimerFlickVelocity))
 			return;
 		// The cap leaves with the hand's velocity, so it flies off in the direction of the flick.
 		this.NippleChamber.EjectRound(this.NippleChamber.transform.position, velocity, Vector3.zero, false);
@@ -421,7 +421,7 @@ public class MaynardRifle : FVRFireArm {
 			return;
 		this.m_hammerState = MaynardRifle.HammerState.Cocked;
 		m_hammerCockedAtTime = Time.time;
-		if ((Object)this.Hammer != (Object)null)
+		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.y, 0.0f, 0.0f);
 		this.PlayAudioEvent(FirearmAudioEventType.Prefire, 1f);
 	}
@@ -430,7 +430,7 @@ public class MaynardRifle : FVRFireArm {
 		if (this.m_hammerState == MaynardRifle.HammerState.Uncocked)
 			return;
 		this.m_hammerState = MaynardRifle.HammerState.Uncocked;
-		if ((Object)this.Hammer != (Object)null)
+		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.x, 0.0f, 0.0f);
 		this.PlayAudioEvent(FirearmAudioEventType.HammerHit, 1f);
 	}
@@ -439,27 +439,27 @@ public class MaynardRifle : FVRFireArm {
 		// Unlike DecockHammer, this does not check the state first; the caller already requires a
 		// cocked hammer.
 		this.m_hammerState = MaynardRifle.HammerState.Uncocked;
-		if ((Object)this.Hammer != (Object)null)
+		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.x, 0.0f, 0.0f);
 		this.PlayAudioEvent(FirearmAudioEventType.HammerHit, 1f);
 		if (!this.DebugSkipPrimer) {
 			// The primer on the nipple is what ignites the powder: the strike only goes
 			// off on a live primer, never on an empty or spent one.
-			if ((Object)this.NippleChamber == (Object)null || !this.NippleChamber.IsFull || this.NippleChamber.IsSpent)
+			if (this.NippleChamber == null || !this.NippleChamber.IsFull || this.NippleChamber.IsSpent)
 				return;
 			// Struck primer goes off with its spark; a loaded main chamber adds its own sound.
 			this.NippleChamber.Fire();
 			FVRFireArmRound round = this.NippleChamber.GetRound();
-			if ((Object)round != (Object)null)
+			if (round != null)
 				round.Fire();
-			if ((Object)this.PrimerSparks != (Object)null)
+			if (this.PrimerSparks != null)
 				this.PrimerSparks.Emit(12);
-			if ((Object)this.Chamber != (Object)null && this.Chamber.IsFull && !this.Chamber.IsSpent)
+			if (this.Chamber != null && this.Chamber.IsFull && !this.Chamber.IsSpent)
 				this.PlayAudioEvent((FirearmAudioEventType)51, 1f);
 		}
 		// The main chamber's cartridge fires when it holds an unfired round, right after the
 		// primer went off or, with DebugSkipPrimer on, right after the hammer drop.
-		if ((Object)this.Chamber != (Object)null && this.Chamber.IsFull && !this.Chamber.IsSpent)
+		if (this.Chamber != null && this.Chamber.IsFull && !this.Chamber.IsSpent)
 			this.Fire();
 	}
 
@@ -470,20 +470,20 @@ public class MaynardRifle : FVRFireArm {
 		// smoke happens.
 		this.Fire(this.Chamber, this.GetMuzzle(), true, 1f, -1f);
 		this.FireMuzzleSmoke();
-		this.Recoil(this.IsTwoHandStabilized(), (Object)this.AltGrip != (Object)null, this.IsShoulderStabilized(), (FVRFireArmRecoilProfile)null, 1f);
+		this.Recoil(this.IsTwoHandStabilized(), this.AltGrip != null, this.IsShoulderStabilized(), null, 1f);
 		this.PlayAudioGunShot(this.Chamber.GetRound(), GM.CurrentPlayerBody.GetCurrentSoundEnvironment(), 1f);
 	}
 
 	public override List<FireArmRoundClass> GetChamberRoundList() {
 		List<FireArmRoundClass> roundClassList = new List<FireArmRoundClass>();
-		if ((Object)this.Chamber != (Object)null && this.Chamber.IsFull && !this.Chamber.IsSpent)
+		if (this.Chamber != null && this.Chamber.IsFull && !this.Chamber.IsSpent)
 			roundClassList.Add(this.Chamber.GetRound().RoundClass);
 		// A live primer on the nipple is saved alongside the main cartridge; without one it is saved
 		// in the flags instead (see GetFlagDic), so that it does not restore into the main chamber.
-		if (roundClassList.Count > 0 && (Object)this.NippleChamber != (Object)null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
+		if (roundClassList.Count > 0 && this.NippleChamber != null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
 			roundClassList.Add(this.NippleChamber.GetRound().RoundClass);
 		// An empty list is returned as null.
-		return roundClassList.Count <= 0 ? (List<FireArmRoundClass>)null : roundClassList;
+		return roundClassList.Count <= 0 ? null : roundClassList;
 	}
 
 	/// <summary>
@@ -511,7 +511,7 @@ public class MaynardRifle : FVRFireArm {
 		Dictionary<string, string> flagDic = base.GetFlagDic();
 		flagDic.Add("HammerState", this.m_hammerState != MaynardRifle.HammerState.Cocked ? "Uncocked" : "Cocked");
 		// A live primer that GetChamberRoundList left out, as no live cartridge is beside it.
-		if (this.GetChamberRoundList() == null && (Object)this.NippleChamber != (Object)null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
+		if (this.GetChamberRoundList() == null && this.NippleChamber != null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
 			flagDic.Add("Primer", this.NippleChamber.GetRound().RoundClass.ToString());
 		return flagDic;
 	}
@@ -522,7 +522,7 @@ public class MaynardRifle : FVRFireArm {
 	/// </summary>
 	private void ConfigureHammerState() {
 		this.m_hammerState = MaynardRifle.HammerState.Cocked;
-		if ((Object)this.Hammer != (Object)null)
+		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.y, 0.0f, 0.0f);
 	}
 
