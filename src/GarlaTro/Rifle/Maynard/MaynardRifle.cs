@@ -81,7 +81,7 @@ public class MaynardRifle : FVRFireArm {
 	// - DEBUG: set DebugSkipPrimer = true (inspector) to bypass the primer requirement so
 	//   the flow can be tested before the percussion cap system is built.
 	// - Hammer is knucklehead-proof: cock only when not cocked, decock only when cocked.
-	private MaynardRifle.HammerState m_hammerState;
+	private HammerState m_hammerState;
 
 	private bool m_isLeverClosed = true;
 	private float m_triggerVal;
@@ -113,7 +113,7 @@ public class MaynardRifle : FVRFireArm {
 		NippleChamber.IsManuallyExtractable = true;
 		// Only the main chamber gets its Firearm set here.
 		Chamber.Firearm = this;
-		m_hammerState = MaynardRifle.HammerState.Uncocked;
+		m_hammerState = HammerState.Uncocked;
 		if (Hammer != null)
 			Hammer.localEulerAngles = new Vector3(HammerRots.x, 0.0f, 0.0f);
 		// The lever starts fully closed (y of the range), matching m_isLeverClosed = true.
@@ -142,7 +142,7 @@ public class MaynardRifle : FVRFireArm {
 			this.Trigger.localEulerAngles = new Vector3(Mathf.Lerp(this.TriggerRots.x, this.TriggerRots.y, this.m_triggerVal), 0.0f, 0.0f);
 		// The hammer only drops with the lever closed, the hammer cocked, and the trigger released
 		// at least once since the grab, so the grip press that picks the gun up cannot fire it.
-		if (this.m_isLeverClosed && this.m_hammerState == MaynardRifle.HammerState.Cocked && !this.IsAltHeld && hand.Input.TriggerDown && this.m_hasTriggeredUpSinceBegin)
+		if (this.m_isLeverClosed && this.m_hammerState == HammerState.Cocked && !this.IsAltHeld && hand.Input.TriggerDown && this.m_hasTriggeredUpSinceBegin)
 			this.DropHammer();
 		// Hammer cock/decock and lever buttons
 		this.HandleCockButtonInput(hand);
@@ -169,7 +169,7 @@ public class MaynardRifle : FVRFireArm {
 			LeverLink.localEulerAngles = new Vector3(Mathf.Lerp(LeverLinkAngleRange.y, LeverLinkAngleRange.x, t), 0.0f, 0.0f);
 
 		if (this.NippleChamber != null)
-			this.NippleChamber.IsAccessible = this.m_hammerState == MaynardRifle.HammerState.Cocked;
+			this.NippleChamber.IsAccessible = this.m_hammerState == HammerState.Cocked;
 		// Event 52: the NIPPLE chamber goes from empty to loaded.
 		// Event 53: the MAIN chamber goes from loaded to empty.
 		// Both only play on the state change, not every fixed frame.
@@ -345,7 +345,7 @@ public class MaynardRifle : FVRFireArm {
 	private void HandleDownwardAction() {
 		// Down cocks an uncocked hammer first; only a cocked hammer lets the same input open the
 		// lever, and only while the lever is closed.
-		if (this.m_hammerState == MaynardRifle.HammerState.Uncocked) {
+		if (this.m_hammerState == HammerState.Uncocked) {
 			this.CockHammer();
 		} else if (this.m_isLeverClosed) {
 			// Hammer already cocked: swing the lever fully open.
@@ -368,7 +368,7 @@ public class MaynardRifle : FVRFireArm {
 	private void HandleHammerSwipeCock(FVRViveHand hand) {
 		if (!UseHammerSwipeToCock || Hammer == null)
 			return;
-		if (m_hammerState == MaynardRifle.HammerState.Cocked)
+		if (m_hammerState == HammerState.Cocked)
 			return; // already cocked, nothing to do
 		if (!this.IsHeld || hand.OtherHand == null)
 			return;
@@ -417,9 +417,9 @@ public class MaynardRifle : FVRFireArm {
 	}
 
 	private void CockHammer() {
-		if (this.m_hammerState == MaynardRifle.HammerState.Cocked)
+		if (this.m_hammerState == HammerState.Cocked)
 			return;
-		this.m_hammerState = MaynardRifle.HammerState.Cocked;
+		this.m_hammerState = HammerState.Cocked;
 		m_hammerCockedAtTime = Time.time;
 		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.y, 0.0f, 0.0f);
@@ -427,9 +427,9 @@ public class MaynardRifle : FVRFireArm {
 	}
 
 	private void DecockHammer() {
-		if (this.m_hammerState == MaynardRifle.HammerState.Uncocked)
+		if (this.m_hammerState == HammerState.Uncocked)
 			return;
-		this.m_hammerState = MaynardRifle.HammerState.Uncocked;
+		this.m_hammerState = HammerState.Uncocked;
 		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.x, 0.0f, 0.0f);
 		this.PlayAudioEvent(FirearmAudioEventType.HammerHit, 1f);
@@ -438,7 +438,7 @@ public class MaynardRifle : FVRFireArm {
 	private void DropHammer() {
 		// Unlike DecockHammer, this does not check the state first; the caller already requires a
 		// cocked hammer.
-		this.m_hammerState = MaynardRifle.HammerState.Uncocked;
+		this.m_hammerState = HammerState.Uncocked;
 		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.x, 0.0f, 0.0f);
 		this.PlayAudioEvent(FirearmAudioEventType.HammerHit, 1f);
@@ -509,7 +509,7 @@ public class MaynardRifle : FVRFireArm {
 
 	public override Dictionary<string, string> GetFlagDic() {
 		Dictionary<string, string> flagDic = base.GetFlagDic();
-		flagDic.Add("HammerState", this.m_hammerState != MaynardRifle.HammerState.Cocked ? "Uncocked" : "Cocked");
+		flagDic.Add("HammerState", this.m_hammerState != HammerState.Cocked ? "Uncocked" : "Cocked");
 		// A live primer that GetChamberRoundList left out, as no live cartridge is beside it.
 		if (this.GetChamberRoundList() == null && this.NippleChamber != null && this.NippleChamber.IsFull && !this.NippleChamber.IsSpent)
 			flagDic.Add("Primer", this.NippleChamber.GetRound().RoundClass.ToString());
@@ -521,7 +521,7 @@ public class MaynardRifle : FVRFireArm {
 	/// not click or start the flick cooldown.
 	/// </summary>
 	private void ConfigureHammerState() {
-		this.m_hammerState = MaynardRifle.HammerState.Cocked;
+		this.m_hammerState = HammerState.Cocked;
 		if (this.Hammer != null)
 			this.Hammer.localEulerAngles = new Vector3(this.HammerRots.y, 0.0f, 0.0f);
 	}
