@@ -156,8 +156,8 @@ public class MaynardRifle : FVRFireArm {
 		base.FVRFixedUpdate();
 		// Speed is range divided by duration; with -68..0 and 0.12 s it is about 567 degrees per
 		// second. Max with 0.001 keeps a zero duration from dividing by zero.
-		float target = Mathf.Abs(LeverAngleRange.x - LeverAngleRange.y) / Mathf.Max(LeverSwingDuration, 0.001f);
-		this.m_curLeverRot = Mathf.MoveTowards(this.m_curLeverRot, this.m_tarLeverRot, target * Time.deltaTime);
+		float leverSpeed = Mathf.Abs(LeverAngleRange.x - LeverAngleRange.y) / Mathf.Max(LeverSwingDuration, 0.001f);
+		this.m_curLeverRot = Mathf.MoveTowards(this.m_curLeverRot, this.m_tarLeverRot, leverSpeed * Time.deltaTime);
 		if (this.Lever != null)
 			this.Lever.localEulerAngles = new Vector3(this.m_curLeverRot, 0.0f, 0.0f);
 
@@ -182,9 +182,9 @@ public class MaynardRifle : FVRFireArm {
 			this.PlayAudioEvent((FirearmAudioEventType)52, 1f);
 
 		bool chamberFull = this.Chamber != null && this.Chamber.IsFull;
-		bool playChamberLoaded = !chamberFull && m_chamberWasFull;
+		bool playChamberEmptied = !chamberFull && m_chamberWasFull;
 		m_chamberWasFull = chamberFull;
-		if (playChamberLoaded)
+		if (playChamberEmptied)
 			this.PlayAudioEvent((FirearmAudioEventType)53, 1f);
 	}
 
@@ -286,18 +286,18 @@ public class MaynardRifle : FVRFireArm {
 			// gives zero displacement so the lever does not jump.
 			if (this.m_lastDistanceBetweenGrips < 0.0f)
 				this.m_lastDistanceBetweenGrips = this.m_curDistanceBetweenGrips;
-			Vector3 vector3 = this.m_hand.Input.VelLinearWorld - this.ForeGrip.m_hand.Input.VelLinearWorld;
+			Vector3 relativeVelocity = this.m_hand.Input.VelLinearWorld - this.ForeGrip.m_hand.Input.VelLinearWorld;
 			// Each frame's displacement is limited to twice the distance the relative hand speed
 			// could cover, which filters out tracking jumps.
-			float max = vector3.magnitude * Time.deltaTime * 2f;
+			float max = relativeVelocity.magnitude * Time.deltaTime * 2f;
 			float displacement = Mathf.Clamp(this.m_lastDistanceBetweenGrips - this.m_curDistanceBetweenGrips, -max, max);
 			if (this.Chamber != null && this.Chamber.IsFull && !this.Chamber.IsSpent) {
 				// With a live round chambered, opening the lever (displacement > 0)
 				// requires holding the touchpad / BY button.
-				bool holdingStoppy = !this.m_hand.IsInStreamlinedMode ? this.m_hand.Input.TouchpadPressed : this.m_hand.Input.BYButtonPressed;
+				bool holdingOpenButton = !this.m_hand.IsInStreamlinedMode ? this.m_hand.Input.TouchpadPressed : this.m_hand.Input.BYButtonPressed;
 				// Only opening is blocked with a live round chambered; closing still works without
 				// the button.
-				if (displacement > 0.0f && !holdingStoppy)
+				if (displacement > 0.0f && !holdingOpenButton)
 					displacement = 0.0f;
 			}
 			this.m_rackingDisplacement += displacement;
