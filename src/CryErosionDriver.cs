@@ -24,7 +24,7 @@ public class CryErosionDriver : MonoBehaviour
     {
         // The rate covers only what remains: Burn 0.5 over 2 seconds gives 0.25 per second. Zero
         // or negative seconds burn fully at once.
-        _burnRate = !(seconds > 0.0001f) ? 0f : (1f - Burn) / seconds;
+        _burnRate = seconds > 0.0001f ? (1f - Burn) / seconds : 0f;
         if (_burnRate <= 0f) Burn = 1f;
     }
 
