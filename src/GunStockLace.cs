@@ -70,7 +70,7 @@ public class GunStockLace : MonoBehaviour
 	{
 		// The ray is only as long as the lace, so only surfaces the lace tip could reach push it
 		// back.
-		if (Physics.Raycast(transform.position, pendulumDirection, out RaycastHit hit, length, (int)collisionMask))
+		if (Physics.Raycast(transform.position, pendulumDirection, out RaycastHit hit, length, collisionMask))
 		{
 			Vector3 surfaceNormal = hit.normal;
 			Vector3 projected     = Vector3.ProjectOnPlane(pendulumDirection, surfaceNormal).normalized;
